@@ -108,8 +108,9 @@ public class SrcGame : MonoBehaviour
 
     public int getCoinNum()
     {
-        //默认给予足够数量的金币，为了方便开发
-        return 9999999;
+        int coins = PlayerPrefs.GetInt("coin");
+        coinText.text = coins.ToString();
+        return coins;
     }
 
     public void OnLeftClicked()

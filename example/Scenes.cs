@@ -71,7 +71,7 @@ public static class Scenes
         Make("Bloods", ui, default, typeof(RectTransform));
         var camera = Make("MainCamera", null, new Vector3(-10, 15, 0), typeof(Camera), typeof(AudioSource), typeof(MainCamera)).GetComponent<MainCamera>();
         camera.cameraPositionDiff = new Vector3(-10, 15, 0);
-        camera.audioList = new List<AudioClip> { new AudioClip("music0", 30), new AudioClip("music1", 40) };
+        camera.audioList = new List<AudioClip> { new AudioClip("music0", 5), new AudioClip("music1", 8) };
         var plane = Box("Plane", new Vector3(20, 0.1f, 20));
         // The kill zone: a wall just off each edge of the plane, high enough to stop shells too.
         for (int i = 0; i < 4; i++)
@@ -100,8 +100,10 @@ public static class Scenes
         gm.shutImage = UI<Image>("ShutIcon", ui, 64, 64);
         gm.shutText = UI<Text>("ShutTime", ui);
         gm.demageImage = UI<Image>("DemageIcon", ui, 64, 64);
+        gm.setDemageImageAlpha(100 / 256f);
         gm.demageText = UI<Text>("DemageTime", ui);
         gm.defuseImage = UI<Image>("DefuseIcon", ui, 64, 64);
+        gm.setDefuseImageAlpha(100 / 256f);
         gm.defuseText = UI<Text>("DefuseTime", ui);
         gm.gameoverPanel = Make("GameOver", ui, default, typeof(RectTransform));
         gm.gameoverScoreText = UI<Text>("Score", gm.gameoverPanel.transform);
@@ -109,9 +111,11 @@ public static class Scenes
         gm.debugText = UI<Text>("Debug", ui);
         gm.coinText = UI<Text>("Coins", ui);
 
+        var demage = Pickup("Demage", typeof(SrcDemage));
+        demage.GetComponent<SrcDemage>().demageTime = 10;
         var shield = Pickup("Defuse", typeof(SrcDeffuse));
         shield.GetComponent<SrcDeffuse>().defuseBound = Engine.Prefab(Make("toolDefuseBound", null, default, typeof(Renderer))).transform;
-        gm.tools = new List<GameObject> { Pickup("Health", typeof(SrcHealth)), Pickup("Heart", typeof(SrcHeart)), shield, Pickup("Demage", typeof(SrcDemage)) };
+        gm.tools = new List<GameObject> { Pickup("Health", typeof(SrcHealth)), Pickup("Heart", typeof(SrcHeart)), shield, demage };
 
         var bar = UI<Image>("Blood", null, 100, 10);
         bar.gameObject.AddComponent<SrcBlood>().bloodView = bar;
@@ -150,9 +154,9 @@ public static class Scenes
         Make("BloodPos", tank.transform, new Vector3(0, 1, 0));
         var turret = Make("转台", tank.transform, new Vector3(0, 0.5f, 0), typeof(AudioSource));
         var roll = Make("roll", Make("root", turret.transform, default).transform, default).transform;
-        roll.localRotation = Quaternion.Euler(new Vector3(0, 0, -90));
         var pitch = Make("pitch", roll, default).transform;
         var emitter = Make("emitter", pitch, new Vector3(0, 0, 1.5f));
+        roll.localRotation = Quaternion.Euler(new Vector3(0, 0, -90));
         tank.GetComponent<AudioSource>().clip = turret.GetComponent<AudioSource>().clip = new AudioClip("shot", 0.5f);
         if (player)
         {

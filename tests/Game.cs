@@ -17,6 +17,7 @@ static class Game
             else PlayerPrefs.SetString(key, (string)value);
         SystemInfo.operatingSystem = android ? "Android OS 14" : "Windows 11";
         Random.InitState(7);
+        Input.mousePosition = new Vector3(640, 360, 0);
         Scenes.Register();
         Engine.Load(scene);
         Engine.Frame();
@@ -42,6 +43,27 @@ static class Game
 
     /// <summary>Whether the named text or image is shown.</summary>
     public static bool Shown(string name) => Find(name) && Find(name).GetComponent<Graphic>().enabled;
+
+    public static GameManager Manager => Find("GameManager").GetComponent<GameManager>();
+
+    /// <summary>Stops the computer tanks, so that only a test's own moves happen.</summary>
+    public static void Quiet()
+    {
+        foreach (var enemy in Engine.Walk().SelectMany(g => g.GetComponents<ScrEnemy>())) enemy.enabled = false;
+    }
+
+    /// <summary>A shell fired by the shooter's own gun, put where the target is, and the frame of its hit.</summary>
+    public static void Shoot(string shooter, GameObject target)
+    {
+        if (shooter == "player") Find("player").transform.Find("转台").GetComponent<SrcRoll>().shut();
+        else Find(shooter).SendMessage("shut");
+        All(shooter + "_ballet").Last().transform.position = target.transform.position;
+        Engine.Frame();
+    }
+
+    /// <summary>The width of a tank's health bar, which is its health.</summary>
+    public static float Health(GameObject tank) =>
+        ((RectTransform)(tank.GetComponent<TankControlor>()?.bloodView ?? tank.GetComponent<ScrEnemy>().bloodView)).sizeDelta.x;
 
     /// <summary>The signed difference of two angles in degrees, in -180..180.</summary>
     public static float Turn(float from, float to) => ((to - from) % 360 + 540) % 360 - 180;

@@ -15,7 +15,7 @@ public static class Program
         Engine.Load("001");
         Engine.Frame();
         string line;
-        while (!Application.quitting && (line = Console.ReadLine()) != null && line.Trim() != "quit")
+        while (!Application.quitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
             try
             {
@@ -36,7 +36,7 @@ public static class Program
         {
             case null: break;
             case "frames":
-                for (int i = int.Parse(w[1]); i > 0 && !Application.quitting; i--) Engine.Frame();
+                for (int i = int.Parse(w[1]); i > 0 && !Application.quitRequested; i--) Engine.Frame();
                 break;
             case "key": Input.SetKey(Enum.Parse<KeyCode>(w[1]), true); break;
             case "release": Input.SetKey(Enum.Parse<KeyCode>(w[1]), false); break;

@@ -80,14 +80,16 @@ namespace UnityEngine
         /// that starts to overlap where one has a Rigidbody, and OnParticleCollision for playing particles.</summary>
         internal static void Step()
         {
-            foreach (var rb in Live<Rigidbody>()) rb.Step(Time.deltaTime);
+            var bodies = Live<Rigidbody>();
+            foreach (var rb in bodies) rb.Step(Time.deltaTime);
+            var moving = bodies.Select(rb => rb.gameObject).ToHashSet();
             var colliders = Live<Collider>().Where(c => c.enabled).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if (a.gameObject == b.gameObject || (!a.GetComponent<Rigidbody>() && !b.GetComponent<Rigidbody>()) || !a.Overlaps(b)) continue;
+                    if (a.gameObject == b.gameObject || (!moving.Contains(a.gameObject) && !moving.Contains(b.gameObject)) || !a.Overlaps(b)) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
                     if (a.isTrigger || b.isTrigger)

@@ -72,8 +72,8 @@ namespace UnityEngine
     public static class Application
     {
         /// <summary>Set by Quit; the host ends when it is.</summary>
-        public static bool quitting { get; private set; }
-        public static void Quit() => quitting = true;
+        public static bool quitRequested { get; private set; }
+        public static void Quit() => quitRequested = true;
     }
 
     public static class Random

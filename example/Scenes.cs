@@ -125,8 +125,9 @@ public static class Scenes
         shell.GetComponent<SrcBullat>().explosion = Engine.Prefab(Make("BoomSmall", null, default, typeof(SrcBoomSmall)));
         var bullet = Engine.Prefab(shell).GetComponent<Rigidbody>();
         var coin = Pickup("Coin", typeof(SrcCoin));
-        gm.playerPrefabs = Enumerable.Range(0, TankCount()).Select(i => Tank(i, true, blood, boom, bullet, coin)).ToList();
-        gm.enemyPrefabs = Enumerable.Range(0, TankCount()).Select(i => Tank(i, false, blood, boom, bullet, coin)).ToList();
+        int tankCount = TankCount();
+        gm.playerPrefabs = Enumerable.Range(0, tankCount).Select(i => Tank(i, true, blood, boom, bullet, coin)).ToList();
+        gm.enemyPrefabs = Enumerable.Range(0, tankCount).Select(i => Tank(i, false, blood, boom, bullet, coin)).ToList();
     }
 
     static RectTransform Stick(string name, Transform ui)

@@ -104,9 +104,13 @@ namespace UnityEngine
                     }
                 }
             touching = now;
-            foreach (var ps in Live<ParticleSystem>().Where(p => p.isPlaying && p.GetComponent<Collider>()))
-                foreach (var other in colliders.Where(c => c.gameObject != ps.gameObject && ps.GetComponent<Collider>().Overlaps(c)).Select(c => c.gameObject).Distinct().ToList())
+            foreach (var ps in Live<ParticleSystem>().Where(p => p.isPlaying))
+            {
+                var reach = ps.GetComponent<Collider>();
+                if (!reach) continue;
+                foreach (var other in colliders.Where(c => c.gameObject != ps.gameObject && reach.Overlaps(c)).Select(c => c.gameObject).Distinct().ToList())
                     Engine.Send(ps.gameObject, "OnParticleCollision", other);
+            }
         }
 
         /// <summary>The nearest non-trigger collider on the ray.</summary>

@@ -212,9 +212,9 @@ public class ScrEnemy : MonoBehaviour
                 // 积分
                 foreach (var score in gameManager.scores)
                 {
-                    // Substring match: "enemy1" also matches "enemy10_ballet", so with 10 or more
-                    // enemies the first matching entry in the sorted list may get the kill.
-                    if (name.Contains(score.name))
+                    // The shell's name is the shooter's name plus "_ballet", so "enemy1" does not
+                    // match "enemy10_ballet".
+                    if (name.Equals(score.name + "_ballet"))
                     {
                         gameManager.addScore(score.name);
                         //生成金币

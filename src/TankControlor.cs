@@ -113,9 +113,8 @@ public class TankControlor : MonoBehaviour
                 died();
                 foreach(Score score in gameManager.scores)
                 {
-                    // Credits the first score entry whose name appears in the shell's name, which
-                    // is the shooter's name plus "_ballet".
-                    if(name.Contains(score.name))
+                    // Credits the score entry whose name, plus "_ballet", is the shell's name.
+                    if(name.Equals(score.name + "_ballet"))
                     {
                         gameManager.addScore(score.name);
                         break;

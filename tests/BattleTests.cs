@@ -191,6 +191,23 @@ public class BattleTests
     }
 
     [Fact]
+    public void WithTenEnemiesEnemy10ScoresItsOwnKills()
+    {
+        Game.Open("start");
+        var build = Engine.scenes["start"];
+        Engine.scenes["start"] = () => { build(); Game.Manager.enemyNum = 10; };
+        foreach (var name in new[] { "enemy3", "player" })
+        {
+            Engine.Load("start");
+            Game.Frames(1);
+            Game.Quiet();
+            var tank = Game.Find(name);
+            while (tank) Game.Shoot("enemy10", tank);
+            Assert.Equal("enemy10: 10", Board()[0].text);
+        }
+    }
+
+    [Fact]
     public void ThePlayerRespawnsTwoSecondsAfterItsDeathAndTheLivesShownDrop()
     {
         Game.Open("start");

@@ -31,6 +31,12 @@ public class SrcDeffuse : MonoBehaviour
         if(hasEta)
         {
             defuseTime -= Time.deltaTime;
+            // If the holder is destroyed, the timer is forced to run out so this pickup cleans
+            // itself up.
+            if(!other)
+            {
+                defuseTime = -0.01f;
+            }
             if(isPlayer)
             {
                 gameManager.setDefuseTextNum(defuseTime);
@@ -39,13 +45,11 @@ public class SrcDeffuse : MonoBehaviour
 
             if (defuseTime < 0)
             {
-                // Assumes the holder is still alive. If it has been destroyed, other is gone and
-                // this lookup would fail.
-                if (other.GetComponent<TankControlor>())
+                if (other && other.GetComponent<TankControlor>())
                 {
                     other.GetComponent<TankControlor>().isOnDefuse = false;
                 }
-                else
+                else if (other)
                 {
                     other.GetComponent<ScrEnemy>().isOnDefuse = false;
                 }

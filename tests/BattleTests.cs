@@ -303,6 +303,12 @@ public class BattleTests
         Assert.Equal(100 / 256f, Game.Find("DefuseIcon").GetComponent<Image>().color.a, 3);
         Game.Shoot("player", enemy);
         Assert.Equal(80, Game.Health(enemy));
+
+        var shield = Put(Game.Manager.tools[2], Player);
+        Player.transform.position = new Vector3(0, 1, 10.5f);
+        Game.Frames(2);
+        Assert.False(shield);
+        Assert.Equal(100 / 256f, Game.Find("DefuseIcon").GetComponent<Image>().color.a, 3);
     }
 
     [Fact]

@@ -20,6 +20,7 @@ public class SrcInput : MonoBehaviour
     public GameObject playerRoll;
     public float shutMax;
     public float shutMin;
+    private int leftFinger = -1;
     void Start()
     {
         leftAxisPoint = (RectTransform)leftAxis.GetChild(0);
@@ -65,11 +66,11 @@ public class SrcInput : MonoBehaviour
             switch (touch.phase)
             {
                 case TouchPhase.Began:
-                    // Left or right is decided again in every phase from the touch's current x, so
-                    // a finger that crosses the screen midline switches to steering the other
-                    // stick.
+                    // Left or right is decided where the touch begins, and the finger keeps
+                    // steering that stick when it crosses the screen midline.
                     if (touch.position.x < Screen.width / 2)
                     {
+                        leftFinger = touch.fingerId;
                         leftAxis.gameObject.SetActive(true);
                         leftAxisPoint.gameObject.SetActive(true);
 
@@ -95,7 +96,7 @@ public class SrcInput : MonoBehaviour
                     }
                     break;
                 case TouchPhase.Moved:
-                    if (touch.position.x < Screen.width / 2)
+                    if (touch.fingerId == leftFinger)
                     {
                         leftOri = touch.position - leftNull;
                         // Clamps the knob to the stick radius, so stick deflection stays in
@@ -149,8 +150,10 @@ public class SrcInput : MonoBehaviour
                     }
                     break;
                 case TouchPhase.Ended:
-                    if (touch.position.x < Screen.width / 2)
+                case TouchPhase.Canceled:
+                    if (touch.fingerId == leftFinger)
                     {
+                        leftFinger = -1;
                         leftAxis.gameObject.SetActive(false);
                         leftAxisPoint.gameObject.SetActive(false);
                         if (player)
@@ -167,8 +170,8 @@ public class SrcInput : MonoBehaviour
                         shutRange.gameObject.SetActive(false);
                         shutPoint.gameObject.SetActive(false);
                         // Firing happens on release, and only when the cooldown has run out.
-                        // Releasing during the cooldown fires nothing.
-                        if (playerRoll && playerRoll.GetComponent<SrcRoll>().shutTimeNow <= 0)
+                        // Releasing during the cooldown or a canceled touch fires nothing.
+                        if (touch.phase == TouchPhase.Ended && playerRoll && playerRoll.GetComponent<SrcRoll>().shutTimeNow <= 0)
                         {
                             playerRoll.GetComponent<SrcRoll>().shut();
                         }

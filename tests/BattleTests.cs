@@ -79,6 +79,14 @@ public class BattleTests
         Input.AddTouch(new Touch { position = new Vector2(300, 400), phase = TouchPhase.Ended });
         Game.Frames(50);
         Assert.True(Player.GetComponent<Rigidbody>().velocity.magnitude < full / 2);
+
+        full = Drive(-100, 40);
+        Input.AddTouch(new Touch { position = new Vector2(900, 400), phase = TouchPhase.Moved });
+        Game.Frames(1);
+        Input.AddTouch(new Touch { position = new Vector2(900, 400), phase = TouchPhase.Ended });
+        Game.Frames(50);
+        Assert.Empty(Game.All("player_ballet"));
+        Assert.True(Player.GetComponent<Rigidbody>().velocity.magnitude < full / 2);
     }
 
     [Fact]

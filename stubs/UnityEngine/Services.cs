@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum KeyCode { W, A, S, D, Space, LeftArrow, RightArrow, UpArrow, DownArrow }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Damage pickup: doubles the holder's damage and restores the saved value when the timer ends.
+/// Damage pickup: doubles the holder's damage and halves it again when the timer ends.
 /// </summary>
 public class SrcDemage : MonoBehaviour
 {
@@ -47,11 +47,11 @@ public class SrcDemage : MonoBehaviour
                 {
                     if (other.GetComponent<TankControlor>())
                     {
-                        other.GetComponent<TankControlor>().demage = demageBefore;
+                        other.GetComponent<TankControlor>().demage /= 2;
                     }
                     else
                     {
-                        other.GetComponent<ScrEnemy>().demage = demageBefore;
+                        other.GetComponent<ScrEnemy>().demage /= 2;
                     }
                 }
                 if (isPlayer)
@@ -68,8 +68,8 @@ public class SrcDemage : MonoBehaviour
     {
         if (other.gameObject.name.Contains("player") && !other.gameObject.name.Contains("ballet"))
         {
-            // Saves the value first. A second pickup taken while one is active saves the doubled
-            // value, so when it ends it restores the doubled value.
+            // Each pickup halves the damage again when it ends, so pickups taken while one is
+            // active leave the damage as it was once all have ended.
             demageBefore = other.GetComponent<TankControlor>().demage;
             other.GetComponent<TankControlor>().demage = demageBefore * 2;
             hasEta = true;

@@ -331,7 +331,9 @@ public class BattleTests
         Assert.Equal("10.0", Game.Text("DemageTime"));
         Game.Shoot("player", Game.Find("enemy1"));
         Assert.Equal(60, Game.Health(Game.Find("enemy1")));
-        Game.Frames(500);
+        Put(Game.Manager.tools[3], Player);
+        Assert.Equal(80, Player.GetComponent<TankControlor>().demage);
+        Game.Frames(510);
         Assert.Equal(20, Player.GetComponent<TankControlor>().demage);
         Assert.Equal(100 / 256f, Game.Find("DemageIcon").GetComponent<Image>().color.a, 3);
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
@@ -280,7 +281,7 @@ public class SrcGame : MonoBehaviour
                 {
                     if (part.Name.Equals(dataName))
                     {
-                        return_value = float.Parse(part.InnerText);
+                        return_value = float.Parse(part.InnerText, CultureInfo.InvariantCulture);
                         break;
                     }
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,7 @@ public class GarageTests
     [Fact]
     public void BrowsingReplacesThePreviewAndShowsTheTanksData()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Game.Open("001");
         var first = Game.Find("TankShow");
         Assert.False(Game.Shown("Lock"));
@@ -33,6 +35,7 @@ public class GarageTests
         Assert.Equal(25f / 30, Game.Find("Demage").transform.localScale.x, 3);
         Assert.Equal(3f / 3.5f, Game.Find("ShutRange").transform.localScale.x, 3);
         Assert.Equal(0.6f / 0.8f, Game.Find("ShutTime").transform.localScale.x, 3);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
     }
 
     [Fact]

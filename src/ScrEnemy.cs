@@ -196,7 +196,7 @@ public class ScrEnemy : MonoBehaviour
         
         // Bullets are named "<shooter>_ballet", so the shooter's name is inside the bullet name
         // and is used to credit the kill.
-        if (name.Contains("ballet"))
+        if (name.Contains("ballet") && blood > 0)
         {
             // 伤害
             if (!isOnDefuse)

@@ -100,7 +100,7 @@ public class TankControlor : MonoBehaviour
         string name = other.gameObject.name.ToLower();
         // Any object whose name contains "ballet" counts as a shell, including the tank's own
         // shells.
-        if (other.gameObject.name.ToLower().Contains("ballet"))
+        if (other.gameObject.name.ToLower().Contains("ballet") && blood > 0)
         {
             // While shielded no damage is taken, but the death check still runs.
             if (!isOnDefuse)

@@ -12,7 +12,7 @@ public class SrcCoin : MonoBehaviour
     public float bounceSpeed = 10;
 
     //力
-    public float g = -5;
+    public float g = -250;
 
     //获得金币数
     public int coinNum = 10;
@@ -40,9 +40,7 @@ public class SrcCoin : MonoBehaviour
 
         hight += speed * Time.deltaTime;
         transform.position = new Vector3(transform.position.x, hight, transform.position.z);
-        // g is added every frame, not scaled by deltaTime, so the bounce height depends on frame
-        // rate.
-        speed += g;
+        speed += g * Time.deltaTime;
 
         // 0.5 is the floor height; on reaching it the coin bounces up again at bounceSpeed.
         if (hight <= 0.5f)

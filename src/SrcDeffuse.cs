@@ -45,13 +45,16 @@ public class SrcDeffuse : MonoBehaviour
 
             if (defuseTime < 0)
             {
-                if (other && other.GetComponent<TankControlor>())
+                if (other)
                 {
-                    other.GetComponent<TankControlor>().isOnDefuse = false;
-                }
-                else if (other)
-                {
-                    other.GetComponent<ScrEnemy>().isOnDefuse = false;
+                    if (other.GetComponent<TankControlor>())
+                    {
+                        other.GetComponent<TankControlor>().isOnDefuse = false;
+                    }
+                    else
+                    {
+                        other.GetComponent<ScrEnemy>().isOnDefuse = false;
+                    }
                 }
                 if (isPlayer)
                 {

@@ -137,7 +137,7 @@ public class ScrEnemy : MonoBehaviour
             {
                 float time = lockAtPos(enemyPos);
 
-                enemyPos += ((Rigidbody)enemy.GetComponent(typeof(Rigidbody))).velocity * time;
+                enemyPos += enemy.GetComponent<Rigidbody>().velocity * time;
             }
             
                 // 射击噻
@@ -314,14 +314,14 @@ public class ScrEnemy : MonoBehaviour
             if (mid < 0) 
             { 
                 float theta = -mid / 180.0f * 3.1415926f;
-                destMid = (float)(speed * speed * math.sin(2 * theta) / -Physics.gravity.y);//射程
+                destMid = speed * speed * math.sin(2 * theta) / -Physics.gravity.y;//射程
 
-                float A = -Physics.gravity.y / (2 * (float)math.pow(speed * math.cos(theta), 2));
-                float B = (float)math.sin(theta) / (float)math.cos(theta);
+                float A = -Physics.gravity.y / (2 * math.pow(speed * math.cos(theta), 2));
+                float B = math.sin(theta) / math.cos(theta);
                 float C = -a;
                 // Positive root of A·x² + B·x + C = 0 for the ballistic path; a negative
                 // discriminant gives NaN.
-                float x1 = (-B + (float)math.sqrt(B * B - 4 * A * C)) / (2 * A);
+                float x1 = (-B + math.sqrt(B * B - 4 * A * C)) / (2 * A);
                 vy = x1;
                 destMid += vy;
             
@@ -330,10 +330,10 @@ public class ScrEnemy : MonoBehaviour
             {
                 float theta = mid / 180.0f * 3.1415926f;
 
-                float A = -Physics.gravity.y / (2 * (float)math.pow(speed * math.cos(theta), 2));
-                float B = (float)math.sin(theta) / (float)math.cos(theta);
+                float A = -Physics.gravity.y / (2 * math.pow(speed * math.cos(theta), 2));
+                float B = math.sin(theta) / math.cos(theta);
                 float C = -a; 
-                float x1 = (-B + (float)math.sqrt(B * B - 4 * A * C)) / (2 * A);
+                float x1 = (-B + math.sqrt(B * B - 4 * A * C)) / (2 * A);
                 destMid = x1;
             }
 
@@ -361,7 +361,7 @@ public class ScrEnemy : MonoBehaviour
         else
         {
             float theta = -mid / 180.0f * 3.1415926f;
-            return -2.0f * speed * (float)math.sin(theta) / Physics.gravity.y;
+            return -2.0f * speed * math.sin(theta) / Physics.gravity.y;
         }
 
     }

@@ -304,8 +304,6 @@ public class ScrEnemy : MonoBehaviour
 
         for (int i = 0; i < math.log2((this.pitchRange.y - this.pitchRange.x) * 2.0f); ++i)
         {
-            float vy;
-
             dir = pos - emmiter.transform.position;
             a = -dir.y;
             dir.y = 0;
@@ -313,7 +311,7 @@ public class ScrEnemy : MonoBehaviour
             b = dir.magnitude;
             if (mid < 0) 
             { 
-                float theta = -mid / 180.0f * 3.1415926f;
+                float theta = -mid / 180.0f * math.PI;
                 destMid = speed * speed * math.sin(2 * theta) / -Physics.gravity.y;//射程
 
                 float A = -Physics.gravity.y / (2 * math.pow(speed * math.cos(theta), 2));
@@ -322,13 +320,12 @@ public class ScrEnemy : MonoBehaviour
                 // Positive root of A·x² + B·x + C = 0 for the ballistic path; a negative
                 // discriminant gives NaN.
                 float x1 = (-B + math.sqrt(B * B - 4 * A * C)) / (2 * A);
-                vy = x1;
-                destMid += vy;
+                destMid += x1;
             
             } 
             else 
             {
-                float theta = mid / 180.0f * 3.1415926f;
+                float theta = mid / 180.0f * math.PI;
 
                 float A = -Physics.gravity.y / (2 * math.pow(speed * math.cos(theta), 2));
                 float B = math.sin(theta) / math.cos(theta);
@@ -360,7 +357,7 @@ public class ScrEnemy : MonoBehaviour
         }
         else
         {
-            float theta = -mid / 180.0f * 3.1415926f;
+            float theta = -mid / 180.0f * math.PI;
             return -2.0f * speed * math.sin(theta) / Physics.gravity.y;
         }
 

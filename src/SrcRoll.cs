@@ -159,11 +159,9 @@ public class SrcRoll : MonoBehaviour
         float top = pitchRange.y;
         float bottom = pitchRange.x;
         float mid = (top - bottom) / 2;
-        float dif = 0;
         float y = 0;
         float y0 = 0;
         float z = 0;
-        float v0 = 0;
         for (int i = 0; i < math.log2((pitchRange.y - pitchRange.x) * 2); i++)
         {
             float v0X = 0;
@@ -210,7 +208,7 @@ public class SrcRoll : MonoBehaviour
 
     public void shut()
     {
-        Rigidbody obj = (Rigidbody)Instantiate(bullat, emmiter.transform.position, emmiter.transform.rotation);
+        Rigidbody obj = Instantiate(bullat, emmiter.transform.position, emmiter.transform.rotation);
         obj.velocity = speed * obj.transform.forward;
         // The "_ballet" suffix is what TankControlor and the pickups look for to recognise a
         // shell, and the parent name prefix is used to credit the score.

@@ -160,11 +160,11 @@ public class SrcRoll : MonoBehaviour
         float bottom = pitchRange.x;
         float mid = (top - bottom) / 2;
         float y = 0;
-        float y0 = 0;
+        float reach = 0;
         float z = 0;
         for (int i = 0; i < math.log2((pitchRange.y - pitchRange.x) * 2); i++)
         {
-            float v0X = 0;
+            float x = 0;
             dir = pos - emmiter.transform.position;
             y = -dir.y;
             dir.y = 0;
@@ -174,14 +174,14 @@ public class SrcRoll : MonoBehaviour
                 float rad = (-mid) / 180 * math.PI;
                 // For negative angles this adds the flat-ground range at the mirrored angle to the
                 // extra run from the height difference.
-                y0 = speed * speed * math.sin(2 * rad) / (-Physics.gravity.y);
+                reach = speed * speed * math.sin(2 * rad) / (-Physics.gravity.y);
                 float a = (-Physics.gravity.y) / (2 * math.pow(speed * math.cos(rad), 2));
                 float b = math.sin(rad) / math.cos(rad);
                 float c = -y;
                 // Positive root of a·x² + b·x − y = 0, the horizontal distance at which the arc
                 // has dropped y.
-                v0X = (-b + math.sqrt(b * b - 4 * a * c)) / (2 * a);
-                y0 += v0X;
+                x = (-b + math.sqrt(b * b - 4 * a * c)) / (2 * a);
+                reach += x;
             }
             else
             {
@@ -189,9 +189,9 @@ public class SrcRoll : MonoBehaviour
                 float a = (-Physics.gravity.y) / (2 * math.pow(speed * math.cos(rad), 2));
                 float b = math.sin(rad) / math.cos(rad);
                 float c = -y;
-                y0 = (-b + math.sqrt(b * b - 4 * a * c)) / (2 * a);
+                reach = (-b + math.sqrt(b * b - 4 * a * c)) / (2 * a);
             }
-            if (y0 > z)
+            if (reach > z)
             {
                 bottom = mid;
                 mid = bottom + (top - bottom) / 2;

@@ -243,11 +243,11 @@ public class GameManager : MonoBehaviour
 
         pos.z = UnityEngine.Random.Range(-areaSize.z / 2 + 1, areaSize.z / 2 - 1);
 
-        GameObject enemy = Instantiate(tools[toolIndex]);
+        GameObject tool = Instantiate(tools[toolIndex]);
 
-        enemy.transform.position = pos;
+        tool.transform.position = pos;
 
-        enemy.transform.SetParent(GameObject.Find("Tools").transform);
+        tool.transform.SetParent(GameObject.Find("Tools").transform);
       }
     }
     
@@ -451,7 +451,6 @@ public class GameManager : MonoBehaviour
   // 添加敌方坦克
   private void addEnemy()
   {
-    int tankNum = tanks.transform.childCount;
     for (int i = 1; i <= enemyNum; ++i)
     {
       if (!tankList["enemy"+i.ToString()])

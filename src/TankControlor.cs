@@ -47,7 +47,7 @@ public class TankControlor : MonoBehaviour
         // destroyed by hand in OnDestroy.
         bloodPos = transform.Find("BloodPos");
         
-        bloodView = Instantiate(bloodView); ;
+        bloodView = Instantiate(bloodView);
         bloodView.SetParent(GameObject.Find("UI").transform.Find("Bloods"));
         bloodView.GetComponent<SrcBlood>().setBlood(blood, Color.green);
 

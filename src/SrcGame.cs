@@ -140,11 +140,11 @@ public class SrcGame : MonoBehaviour
     void updateTankShow()
     {
         // remove the last one if have
-        GameObject test = GameObject.Find("TankShow");
+        GameObject lastTank = GameObject.Find("TankShow");
         // The preview is found by name, so only one copy named TankShow is expected.
-        if (test)
+        if (lastTank)
         {
-            Destroy(test.gameObject);
+            Destroy(lastTank.gameObject);
         }
         // add new tank
         GameObject tempTank = GameObject.Instantiate(tanks[nowTank]);
@@ -241,11 +241,11 @@ public class SrcGame : MonoBehaviour
     {
         int return_value = 0;
         TextAsset textAsset = Resources.Load(tankDataPath, typeof(TextAsset)) as TextAsset;
-        XmlDocument tankSingle = new XmlDocument();
-        tankSingle.LoadXml(textAsset.text);
+        XmlDocument tankData = new XmlDocument();
+        tankData.LoadXml(textAsset.text);
 
         // get the item
-        XmlNode root = tankSingle.SelectSingleNode("item");
+        XmlNode root = tankData.SelectSingleNode("item");
         foreach (XmlElement tank in root.ChildNodes)
         {
             if (tank.Name.Equals(tankName))
@@ -270,9 +270,9 @@ public class SrcGame : MonoBehaviour
     {
         float return_value = 0;
         TextAsset textAsset = Resources.Load(tankDataPath, typeof(TextAsset)) as TextAsset;
-        XmlDocument tankSingle = new XmlDocument();
-        tankSingle.LoadXml(textAsset.text);
-        XmlNode root = tankSingle.SelectSingleNode("item");
+        XmlDocument tankData = new XmlDocument();
+        tankData.LoadXml(textAsset.text);
+        XmlNode root = tankData.SelectSingleNode("item");
         foreach (XmlElement tank in root.ChildNodes)
         {
             if (tank.Name.Equals(tankName))

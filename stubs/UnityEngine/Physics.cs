@@ -94,13 +94,13 @@ namespace UnityEngine
                     if (touching.Contains((a, b))) continue;
                     if (a.isTrigger || b.isTrigger)
                     {
-                        Engine.Send(a.gameObject, "OnTriggerEnter", b);
-                        Engine.Send(b.gameObject, "OnTriggerEnter", a);
+                        a.gameObject.SendMessage("OnTriggerEnter", b);
+                        b.gameObject.SendMessage("OnTriggerEnter", a);
                     }
                     else
                     {
-                        Engine.Send(a.gameObject, "OnCollisionEnter", new Collision(b.gameObject));
-                        Engine.Send(b.gameObject, "OnCollisionEnter", new Collision(a.gameObject));
+                        a.gameObject.SendMessage("OnCollisionEnter", new Collision(b.gameObject));
+                        b.gameObject.SendMessage("OnCollisionEnter", new Collision(a.gameObject));
                     }
                 }
             touching = now;
@@ -109,7 +109,7 @@ namespace UnityEngine
                 var reach = ps.GetComponent<Collider>();
                 if (!reach) continue;
                 foreach (var other in colliders.Where(c => c.gameObject != ps.gameObject && reach.Overlaps(c)).Select(c => c.gameObject).Distinct().ToList())
-                    Engine.Send(ps.gameObject, "OnParticleCollision", other);
+                    ps.gameObject.SendMessage("OnParticleCollision", other);
             }
         }
 

@@ -73,17 +73,14 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static List<T> Live<T>() where T : Component =>
-            Engine.Walk().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
-
         /// <summary>Moves the bodies, then sends OnTriggerEnter or OnCollisionEnter for each pair of colliders
         /// that starts to overlap where one has a Rigidbody, and OnParticleCollision for playing particles.</summary>
         internal static void Step()
         {
-            var bodies = Live<Rigidbody>();
+            var bodies = Engine.Live<Rigidbody>();
             foreach (var rb in bodies) rb.Step(Time.deltaTime);
             var moving = bodies.Select(rb => rb.gameObject).ToHashSet();
-            var colliders = Live<Collider>().Where(c => c.enabled).ToList();
+            var colliders = Engine.Live<Collider>().Where(c => c.enabled).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
@@ -104,7 +101,7 @@ namespace UnityEngine
                     }
                 }
             touching = now;
-            foreach (var ps in Live<ParticleSystem>().Where(p => p.isPlaying))
+            foreach (var ps in Engine.Live<ParticleSystem>().Where(p => p.isPlaying))
             {
                 var reach = ps.GetComponent<Collider>();
                 if (!reach) continue;
@@ -117,7 +114,7 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hit)
         {
             float best = float.MaxValue;
-            foreach (var c in Live<Collider>().Where(c => c.enabled && !c.isTrigger))
+            foreach (var c in Engine.Live<Collider>().Where(c => c.enabled && !c.isTrigger))
             {
                 Vector3 lo = c.transform.position - c.Extent() / 2, hi = c.transform.position + c.Extent() / 2;
                 float enter = 0, exit = float.MaxValue;
@@ -146,7 +143,7 @@ namespace UnityEngine
         public float fieldOfView = 60;
 
         public static Camera main =>
-            Engine.Walk().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c && c.enabled);
+            Engine.Live<Camera>().FirstOrDefault(c => c.enabled);
 
         float Focal => Screen.height / 2f / MathF.Tan(fieldOfView * MathF.PI / 360);
 
